@@ -69,6 +69,7 @@ namespace KSlJuradBD
             g_valueB = valueB;
 
             com = new ServiceWrapper<IJuradWcfService>(valueA, valueB).Channel;
+            ((IClientChannel)com).Faulted += OnChannelFaulted;
 
 
         }
@@ -568,7 +569,7 @@ namespace KSlJuradBD
         #region IDisposable Members
 
         /// <summary>
-        /// Not subscribed to any channel event in this class.
+        /// Registered on the Faulted event of each channel that Set_Appserver creates.
         /// </summary>
         private void OnChannelFaulted(object sender, EventArgs e)
         {
