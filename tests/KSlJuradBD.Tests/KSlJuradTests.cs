@@ -59,6 +59,12 @@ namespace KSlJuradBD.Tests
             Assert.Equal(0, Login("clave", out salida, out error));
         }
 
+        object GetRecords(string proveedor, int cuenta, string sql, object parametros)
+        {
+            int registros;
+            return jurad.AS_GetRecords(proveedor, cuenta, out registros, 0, sql, ref parametros, ref owner);
+        }
+
         [Fact]
         public void ProgramLoginAceptaYRechaza()
         {
@@ -100,8 +106,7 @@ namespace KSlJuradBD.Tests
             Assert.Equal("1,Ana;2,Luis", jurad.AS_GetRecords("empleado", -1, out registros, 0, null, ref parametros, ref owner));
             Assert.Equal(2, registros);
             Assert.Equal("", parametros);
-            parametros = "1";
-            Assert.Equal("Ana", jurad.AS_GetRecords("empleado", 1, out registros, 0, "SELECT nombre FROM empleado WHERE id >= ?", ref parametros, ref owner));
+            Assert.Equal("Ana", GetRecords("empleado", 1, "SELECT nombre FROM empleado WHERE id >= ?", "1"));
 
             Assert.Contains("empleado", ((string)jurad.AS_GetProviderNames()).Split(';'));
             Assert.Equal("id,nombre", jurad.AS_GetParams("empleado", ref owner));
@@ -118,9 +123,7 @@ namespace KSlJuradBD.Tests
             jurad.AS_Execute("", "CREATE TABLE area (nombre)", ref parametros, ref owner);
             parametros = "Ventas";
             jurad.AS_Execute("", "INSERT INTO area VALUES (?)", ref parametros, ref owner);
-            int registros;
-            parametros = DBNull.Value;
-            Assert.Equal("Ventas", jurad.AS_GetRecords("area", -1, out registros, 0, "", ref parametros, ref owner));
+            Assert.Equal("Ventas", GetRecords("area", -1, "", DBNull.Value));
         }
 
         [Fact]
@@ -171,9 +174,7 @@ namespace KSlJuradBD.Tests
             object salida;
             Assert.Contains("Sesión no iniciada", Assert.Throws<COMException>(() => jurad.Generic(DBNull.Value, out salida)).Message);
             Login();
-            object parametros = DBNull.Value;
-            int registros;
-            Assert.Contains("no_existe", Assert.Throws<COMException>(() => jurad.AS_GetRecords("no_existe", -1, out registros, 0, "", ref parametros, ref owner)).Message);
+            Assert.Contains("no_existe", Assert.Throws<COMException>(() => GetRecords("no_existe", -1, "", DBNull.Value)).Message);
         }
 
         [Fact]
@@ -181,9 +182,7 @@ namespace KSlJuradBD.Tests
         {
             Login();
             Reiniciar("clave");
-            object parametros = "x";
-            int registros;
-            Assert.Equal("x", jurad.AS_GetRecords("", -1, out registros, 0, "SELECT ?", ref parametros, ref owner));
+            Assert.Equal("x", GetRecords("", -1, "SELECT ?", "x"));
             Reiniciar("clave");
             object salida;
             string error;
@@ -196,9 +195,7 @@ namespace KSlJuradBD.Tests
         {
             Login();
             Reiniciar("nueva");
-            object parametros = DBNull.Value;
-            int registros;
-            Assert.Equal("Usuario o clave incorrectos", Assert.Throws<COMException>(() => jurad.AS_GetRecords("", -1, out registros, 0, "SELECT 1", ref parametros, ref owner)).Message);
+            Assert.Equal("Usuario o clave incorrectos", Assert.Throws<COMException>(() => GetRecords("", -1, "SELECT 1", DBNull.Value)).Message);
         }
 
         [Fact]
