@@ -22,8 +22,8 @@ namespace KSlJuradBD
     public class KSlJurad : IKSlJurad, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced on every Set_Appserver call, including each reconnect done by InicializaServer.
-        /// Dispose closes only the channel held here at that moment.
+        /// Replaced on every Set_Appserver call, including each reconnect done by InicializaServer,
+        /// which aborts the channel it replaces. Dispose closes the channel held here at that moment.
         /// </summary>
         IJuradWcfService com = null;
 
@@ -49,7 +49,7 @@ namespace KSlJuradBD
         /// <summary>
         /// Rebuilds the channel from the saved address values, then repeats the last login. The
         /// order matters because login has to go over the new channel. It throws when login returns
-        /// 1. A zero return, which ProgramLogin also gives on a network failure, passes silently.
+        /// 1, which ProgramLogin also gives on a network failure.
         /// </summary>
         private void InicializaServer()
         {
@@ -68,6 +68,7 @@ namespace KSlJuradBD
             g_valueA = valueA;
             g_valueB = valueB;
 
+            if (com != null) ((IClientChannel)com).Abort();
             com = new ServiceWrapper<IJuradWcfService>(valueA, valueB).Channel;
             ((IClientChannel)com).Faulted += OnChannelFaulted;
 
@@ -311,8 +312,8 @@ namespace KSlJuradBD
 
         /// <summary>
         /// Saves the input before calling so reconnects can replay it, even if this call itself
-        /// fails. On a communication error or timeout it returns 0 with the message in p_txtError
-        /// instead of throwing, which InicializaServer treats as success.
+        /// fails. On a communication error or timeout it returns 1 with the message in p_txtError
+        /// instead of throwing, so InicializaServer reports it as a failed login.
         /// </summary>
         public int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError)
         {
@@ -333,13 +334,13 @@ namespace KSlJuradBD
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (Exception ex)
             {
