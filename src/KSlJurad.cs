@@ -22,8 +22,8 @@ namespace KSlJuradBD
     public class KSlJurad : IKSlJurad, IAppServer, IDisposable
     {
         /// <summary>
-        /// Replaced on every Set_Appserver call, including each reconnect done by InicializaServer,
-        /// which aborts the channel it replaces. Dispose closes the channel held here at that moment.
+        /// Replaced on every Set_Appserver call, including each reconnect done by InicializaServer.
+        /// Set_Appserver aborts the channel it replaces. Dispose closes the channel held here then.
         /// </summary>
         IJuradWcfService com = null;
 
