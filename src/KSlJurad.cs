@@ -323,7 +323,7 @@ namespace KSlJuradBD
                 Object[] p = (object[])p_data_in;
                 object[] result;
                 int resultado = com.ProgramLogin(p, out result, out p_txtError);
-                p_data_out = (object)result;
+                p_data_out = result;
                 return resultado;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -368,7 +368,7 @@ namespace KSlJuradBD
             {
                 object[] result;
                 int c = com.Generic(p, out result);
-                pDataOUT = (object)result;
+                pDataOUT = result;
                 return c;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -449,7 +449,7 @@ namespace KSlJuradBD
                 Object[] p = (object[])pArrPrograma;
                 object[] result;
                 com.BuscarPathProgramaArreglo(p, pStParams, pStTipUsua, pStCodUsua, out result);
-                pDataOUT = (object)result;
+                pDataOUT = result;
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -474,8 +474,7 @@ namespace KSlJuradBD
             try
             {
                 Object[] p = (object[])pDataIN;
-                int c = com.GenerarRMT(p);
-                return c;
+                return com.GenerarRMT(p);
             }
             catch (System.ServiceModel.FaultException ex)
             {
@@ -534,7 +533,7 @@ namespace KSlJuradBD
             {
                 p = (object[])pDataIN;
                 c = com.EjecutarSQL(p, out resultado, out pStError);
-                pDataOUT = (object)resultado;
+                pDataOUT = resultado;
                 return c;
             }
             catch (System.ServiceModel.FaultException ex)
@@ -544,20 +543,18 @@ namespace KSlJuradBD
             catch (CommunicationException)
             {
                 InicializaServer();
-                Object[] p2 = (object[])pDataIN;
-                object[] resultado2;
-                int c2 = com.EjecutarSQL(p2, out resultado2, out pStError);
-                pDataOUT = (object)resultado2;
-                return c2;
+                p = (object[])pDataIN;
+                c = com.EjecutarSQL(p, out resultado, out pStError);
+                pDataOUT = resultado;
+                return c;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                Object[] p3 = (object[])pDataIN;
-                object[] resultado3;
-                int c3 = com.EjecutarSQL(p3, out resultado3, out pStError);
-                pDataOUT = (object)resultado3;
-                return c3;
+                p = (object[])pDataIN;
+                c = com.EjecutarSQL(p, out resultado, out pStError);
+                pDataOUT = resultado;
+                return c;
             }
             catch (Exception ex)
             {
